@@ -1,3 +1,6 @@
+using GUIFuncLib;
+using BugsHandler;
+
 namespace CyreZo
 {
 	using System;
@@ -7,11 +10,9 @@ namespace CyreZo
 	using System.Collections;
 	using System.Drawing;
 
-    using GUIFuncLib;
     using DataHandler;
 
     using AppDataHandler;
-    using BugsHandler;
     using LanguageHandler;
     using CyreZo.Locator;
     using MelsatiaGUILib.Properties;

@@ -321,7 +321,7 @@ namespace CyreZo
 				OpenWiFiDB();
 				
 				loadingDone.Reset();
-				BinaryDataTable.MaxCallers=6;
+				LocDbBinaryDataTable.MaxCallers=6;
 				m_objUValues=new LocDbUniqueValuesType();
 
 				//States - all
@@ -393,9 +393,9 @@ namespace CyreZo
 				}
 
 				//if count  match exit
-				if (BinaryDataTable.CurrentCallers==BinaryDataTable.MaxCallers)
+				if (LocDbBinaryDataTable.CurrentCallers==LocDbBinaryDataTable.MaxCallers)
 				{
-					BinaryDataTable.MaxCallers=0;
+					LocDbBinaryDataTable.MaxCallers=0;
 					loadingDone.Set();
 				}
 			}

@@ -1,3 +1,5 @@
+using GUIFuncLib;
+
 namespace CyreZo.Locator
 {
 	using System;
@@ -5,7 +7,6 @@ namespace CyreZo.Locator
     using System.Text.RegularExpressions;
     using System.Text;
 	using AppDataHandler;
-    using GUIFuncLib;
 
 	#region Parser class
 	public class NetworkParser
