@@ -248,14 +248,14 @@ namespace CyreZo
 				if(dsserviceproviders.Tables[0].Rows.Count>1)
 				{
 					dtServiceProviders=dsserviceproviders.Tables[0].Copy();
-					dtServiceProviders.Clear();
-					foreach(DataRow dr in dsserviceproviders.Tables[0].Rows)
+					dsserviceproviders.Tables[0].Clear();
+					foreach(DataRow dr in dtServiceProviders.Rows)
 					{
 						if(dr["strProvider"].Equals(System.DBNull.Value)==false)
 						{
-							DataRow[] drFiltered=dtServiceProviders.Select("strProvider = '"+dr["strProvider"].ToString().Replace("'","")+"'");
+							DataRow[] drFiltered=dsserviceproviders.Tables[0].Select("strProvider = '"+dr["strProvider"].ToString().Replace("'","")+"'");
 							if(drFiltered!=null && drFiltered.Length==0)
-								dtServiceProviders.ImportRow(dr);
+								dsserviceproviders.Tables[0].ImportRow(dr);
 						}
 					}
 				}
@@ -1511,8 +1511,7 @@ namespace CyreZo
 				sqlCommand.Parameters.AddWithValue("?",cityName ?? "");
 				val = sqlCommand.ExecuteScalar();
 				// A missing city is created on the spot. InsertCityData reopens the shared
-				// connection on its own file, so later commands in the caller run against that
-				// file.
+				// connection on the same file, so later commands in the caller run against it.
 				if(val!= null )
 					cityId = (int) val;
 				else
@@ -1611,7 +1610,7 @@ namespace CyreZo
 			OleDbCommand sqlCommand = null;			
 			try
 			{
-				string mdbfilename=System.IO.Path.Combine(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath,@"GUIPlugins\LocationDB"),"CTE Test DB.MDB");
+				string mdbfilename=System.IO.Path.Combine(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath,@"GUIPlugins\LocationDB"),"CTW Test DB.MDB");
 				Open("Microsoft.Jet.OLEDB.4.0","Admin","",mdbfilename,"ReadWrite");
 				// Profiles whose name already exists as a location are dropped before any ids are
 				// generated.
@@ -1729,8 +1728,7 @@ namespace CyreZo
 			{
 				//open the mdb file.
 				string mdbfilename=System.IO.Path.Combine(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath,@"GUIPlugins\LocationDB"),"CTW Test DB.MDB");
-				// This opens a different file from the one used for profile inserts, and it
-				// replaces the shared connection.
+				// This reopens the shared connection on the file that the profile inserts use.
 				Open("Microsoft.Jet.OLEDB.4.0","Admin","",mdbfilename,"ReadWrite");
 				
 				//Get the id for the city.
