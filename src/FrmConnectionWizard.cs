@@ -1152,7 +1152,7 @@ namespace CyreZo
 				{
 					// Choosing a location clears any bookmark selection. With the index at -1,
 					// Finish searches instead of using a bookmark.
-					if( dgDetails.CurrentRowIndex > -1 )
+					if( dgDetails.CurrentRowIndex > -1 && m_dtBindedTable.Rows.Count > 0 )
 					{
 						dgDetails.UnSelect( dgDetails.CurrentRowIndex );
 						m_intNetRowIndex = -1;
@@ -1188,7 +1188,7 @@ namespace CyreZo
 			{
 				if( flexComboBoxState.SelectedItem != null )
 				{
-					if( dgDetails.CurrentRowIndex > -1 )
+					if( dgDetails.CurrentRowIndex > -1 && m_dtBindedTable.Rows.Count > 0 )
 					{
 						dgDetails.UnSelect( dgDetails.CurrentRowIndex );
 						m_intNetRowIndex = -1;

@@ -861,7 +861,7 @@ namespace CyreZo
                     string strProvName = "CTW Test DB.MDB";
                     outPhone = "";
 
-                    if (strProvName.Trim().ToUpper() == "CTW Test DB.MDB")
+                    if (strProvName.Trim().ToUpper() == "CTW TEST DB.MDB")
                     {
                         if (drDetails["intNetworktype"].ToString() != "2" ||
                             drDetails["intNetworktype"].ToString() != "1")

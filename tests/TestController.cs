@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using CyreZo;
@@ -54,6 +55,74 @@ namespace LocationDB.Tests
 		public static T Find<T>(Form form, string name) where T : Control
 		{
 			return (T)form.Controls.Find(name, true)[0];
+		}
+
+		/// <summary>
+		/// Opens a dialog and, while it is shown, takes the steps in turn: a step that returns false
+		/// is tried again on the next tick. A dialog still open after 20 seconds is closed and fails.
+		/// </summary>
+		public static object[] Drive(Func<object[]> open, params Func<Form, bool>[] steps)
+		{
+			int step = 0;
+			Exception failure = null;
+			DateTime deadline = DateTime.Now.AddSeconds(20);
+			using (Timer timer = new Timer())
+			{
+				timer.Interval = 50;
+				timer.Tick += delegate
+				{
+					Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
+					if (dialog == null)
+						return;
+					try
+					{
+						if (step < steps.Length && steps[step](dialog))
+							step++;
+						else if (DateTime.Now > deadline)
+							throw new TimeoutException("Step " + step + " of the dialog did not happen.");
+					}
+					catch (Exception exp)
+					{
+						failure = exp;
+						timer.Stop();
+						dialog.Close();
+					}
+				};
+				timer.Start();
+				object[] result = open();
+				timer.Stop();
+				if (failure != null)
+					throw new Exception("The dialog failed", failure);
+				Assert.Equal(steps.Length, step);
+				return result;
+			}
+		}
+
+		/// <summary>
+		/// A step: once the list is enabled and holds the text, choose it.
+		/// </summary>
+		public static Func<Form, bool> Choose(string combo, string text)
+		{
+			return form =>
+			{
+				FlexComboBox list = Find<FlexComboBox>(form, combo);
+				return list.Enabled && CyreZo.GUIFuncLib.FindByTextInFlexCombo(list, text, true) >= 0;
+			};
+		}
+
+		public static Func<Form, bool> Press(string button)
+		{
+			return form =>
+			{
+				Click(Find<Control>(form, button));
+				return true;
+			};
+		}
+
+		public static string Chosen(Form form, string combo)
+		{
+			object item = Find<FlexComboBox>(form, combo).SelectedItem;
+			return item == null ? null : ((FlexListItem)item).ItemText;
 		}
 	}
 }

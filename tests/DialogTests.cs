@@ -1,0 +1,150 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using CyreZo;
+using Xunit;
+using static LocationDB.Tests.TestController;
+
+namespace LocationDB.Tests
+{
+	/// <summary>
+	/// The popup search and the two wizards, opened through PerformAct as the host opens them.
+	/// </summary>
+	public class DialogTests : IDisposable
+	{
+		private readonly TestController controller = new TestController();
+		private readonly GUILocationDBPlugin plugin = new GUILocationDBPlugin();
+
+		public DialogTests()
+		{
+			TestDatabase.Reset();
+			TestDatabase.Create("CTW Test DB.mdb", TestDatabase.SampleRows);
+			foreach (string cache in new[] { "cacheCountry", "cacheState", "cacheCity" })
+				typeof(GUILocationDBPlugin).GetField(cache, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
+			plugin.SetControllerRef(controller);
+		}
+
+		public void Dispose()
+		{
+			plugin.UnloadMenus();
+			controller.Dispose();
+		}
+
+		private object[] Act(string command)
+		{
+			return plugin.PerformAct(100, new object[] { command });
+		}
+
+		private static string[] Names(object[] networks)
+		{
+			return networks.Cast<Network>().Select(n => ((NetworkExtension1)n.Extension).NetworkName).OrderBy(n => n).ToArray();
+		}
+
+		[Fact]
+		public void PopupSearchReturnsTheNetworksOfThePlaceAndRemembersIt()
+		{
+			object[] dialup = Drive(() => Act("OPENPOPUPDIALUP"),
+				Choose("flexComboBoxCountry", "United States"), Choose("flexComboBoxState", "New York"),
+				Choose("flexComboBoxCity", "New York City"), Press("imgButtonOk"));
+			Assert.Equal(new[] { "1 800 5550199", "9 ,1 212 5550100" }, Names(dialup));
+			Assert.All(dialup, n => Assert.Equal(NetworkType.Dialup, ((Network)n).TypeOfNetwork));
+
+			object[] cancelled = Drive(() => Act("OPENPOPUPBROADBAND"),
+				form => Chosen(form, "flexComboBoxCity") == "New York City",
+				form => Chosen(form, "flexComboBoxCountry") == "United States" && Chosen(form, "flexComboBoxState") == "New York",
+				Press("imgButtonCancel"));
+			Assert.Equal(new object[] { "DialogResult_Cancel" }, cancelled);
+
+			object[] broadband = Drive(() => Act("OPENPOPUPBROADBAND"),
+				Choose("flexComboBoxCountry", "Germany"),
+				form => Find<FlexComboBox>(form, "flexComboBoxState").Items.Count == 0,
+				Choose("flexComboBoxCity", "Berlin"), Press("imgButtonOk"));
+			Network hotel = (Network)Assert.Single(broadband);
+			Assert.Equal(NetworkType.Broadband, hotel.TypeOfNetwork);
+			Assert.Equal("Berlin Broadband Hotel", ((NetworkExtension1)hotel.Extension).Parm1);
+		}
+
+		private static void WriteProfile(string folder, string name, string phone, bool bookmarked)
+		{
+			DialupProfile profile = new DialupProfile();
+			profile.Name = name;
+			profile.DialupInformation.Phone = phone;
+			profile.Extension.IsBookmarkProfile = bookmarked;
+			profile.UserCredentials.UserName = name.ToLower();
+			profile.UserCredentials.Password = "pw-" + name;
+			profile.UserCredentials.Domain = "D";
+			Directory.CreateDirectory(folder);
+			using (StreamWriter writer = new StreamWriter(Path.Combine(folder, name + ".xml")))
+				new XmlSerializer(typeof(DialupProfile)).Serialize(writer, profile);
+		}
+
+		[Fact]
+		public void DialupWizardReturnsTheChosenBookmarkOrTheNetworksOfThePlace()
+		{
+			string root = Path.Combine(TestDatabase.Folder, "Profiles");
+			if (Directory.Exists(root))
+				Directory.Delete(root, true);
+			WriteProfile(Path.Combine(root, "PreDefined", "DIALUP"), "Provider", "5552222", true);
+			WriteProfile(Path.Combine(root, "UserDefined", "DIALUP"), "Home", "5551111", true);
+			WriteProfile(Path.Combine(root, "UserDefined", "DIALUP"), "Office", "5553333", false);
+			CyreZo.GUIFuncLib.DataHandler.ProfilesMgr.ProfilesRootPath = root;
+
+			string flag = null;
+			object[] bookmark = Drive(() => plugin.PerformAct(100, new object[] { "OPENDIALWIZARD" }, out flag),
+				form => Find<Panel>(form, "pnlSearch").Enabled,
+				form =>
+				{
+					DataGrid grid = Find<DataGrid>(form, "dgDetails");
+					DataTable bookmarks = (DataTable)grid.DataSource;
+					Assert.Equal(new[] { "Home", "Provider" }, bookmarks.Rows.Cast<DataRow>().Select(r => r["Establishment"]));
+					grid.CurrentCell = new DataGridCell(0, 0);
+					Click(grid);
+					return true;
+				},
+				Press("imgButtonFinish"));
+			Assert.Equal("B", flag);
+			NetworkExtension1 home = (NetworkExtension1)((Network)Assert.Single(bookmark)).Extension;
+			Assert.Equal(new[] { "5551111", "home", "pw-Home", "D" }, new[] { home.NetworkName, home.UserName, home.PassWord, home.Domain });
+
+			object[] place = Drive(() => plugin.PerformAct(100, new object[] { "OPENDIALWIZARD" }, out flag),
+				Choose("flexComboBoxCountry", "Germany"), Choose("flexComboBoxCity", "Berlin"), Press("imgButtonFinish"));
+			Assert.Equal("S", flag);
+			Assert.Equal(new[] { "0 30 1234567" }, Names(place));
+
+			Assert.Equal(new object[] { "DialogResult_Cancel" }, Drive(() => Act("OPENDIALWIZARD"), Press("imgButtonCancel")));
+		}
+
+		[Fact]
+		public void LanWizardListsTheBroadbandLocationsOfThePlaceOrText()
+		{
+			object[] result = Drive(() => Act("OPENLANWIZARD"),
+				form => Find<Panel>(form, "pnlSearch").Enabled && !Find<ImgButton>(form, "imgButtonMove").Enabled,
+				Choose("flexComboBoxCountry", "Germany"),
+				form => Find<ImgButton>(form, "imgButtonMove").Enabled,
+				Choose("flexComboBoxCity", "Berlin"),
+				form =>
+				{
+					Find<TextBox>(form, "txtFullSearch").Text = "Hotel";
+					return true;
+				},
+				Press("imgButtonMove"),
+				form =>
+				{
+					Assert.True(Find<Panel>(form, "pnl2").Visible);
+					Assert.Equal("1 Location(s) Found.", Find<Label>(form, "lblSearchResult").Text);
+					Assert.Equal(new[] { "Berlin Broadband Hotel , Hotel, Unter den Linden 77" }, Find<TreeView>(form, "tvResults").Nodes.Cast<TreeNode>().Select(n => n.Text));
+					return true;
+				},
+				Press("imgButtonMove"),
+				form => Find<Panel>(form, "pnl1").Visible && Find<ImgButton>(form, "imgButtonMove").Enabled,
+				Press("imgButtonMove"),
+				form => Find<Panel>(form, "pnl2").Visible,
+				Press("imgButtonFinish"));
+			Assert.Null(result);
+		}
+	}
+}
