@@ -275,7 +275,7 @@ namespace CyreZo
 				{
 					if (WDBFileName!="")
 					{
-						m_objBDT=LocDbBinaryDataTable.Load(Path.Combine(Path.Combine(Application.StartupPath,"LocationDB"),WDBFileName),true);
+						m_objBDT=LocDbBinaryDataTable.Load(Path.Combine(Path.Combine(Application.StartupPath,@"GUIPlugins\LocationDB"),WDBFileName),true);
 					}
 				}
 				else
