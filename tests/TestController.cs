@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -16,9 +17,24 @@ namespace LocationDB.Tests
 	public class TestController : Form, IGUIPluginController
 	{
 		public readonly List<Form> Clients = new List<Form>();
+		public readonly List<string> Calls = new List<string>();
 
 		public event ToolbarInitDelegate ToolbarInitialized;
 		public event StateChangedDelegate ConnectionStateChanged;
+
+		public ArrayList InitToolbar(MainPluginToolButtons parent)
+		{
+			ArrayList buttons = new ArrayList();
+			if (ToolbarInitialized != null)
+				ToolbarInitialized(parent, ref buttons);
+			return buttons;
+		}
+
+		public void ChangeState(int code)
+		{
+			if (ConnectionStateChanged != null)
+				ConnectionStateChanged(NetworkType.Dialup, code, "");
+		}
 
 		public void ShowMDIClient(Form form)
 		{
@@ -33,15 +49,18 @@ namespace LocationDB.Tests
 
 		public bool ConfigConnectDialog(NetworkType typeOfNetwork, ref Profile profile, ref bool oneTimeConnect, ref bool setAsDefault, string extra, bool isBookmark)
 		{
-			return false;
+			Calls.Add("ConfigConnectDialog " + typeOfNetwork + " " + profile.Name + " '" + extra + "' " + isBookmark);
+			return true;
 		}
 
 		public void ConnectViaPlugin(NetworkType typeOfNetwork, Profile profile)
 		{
+			Calls.Add("ConnectViaPlugin " + typeOfNetwork + " " + profile.Name);
 		}
 
 		public void NotifyProfileInfoUpdated(UserAction currentAct, string sourcePath, string targetPath, Profile targetProfile)
 		{
+			Calls.Add("NotifyProfileInfoUpdated " + currentAct + " " + sourcePath + " " + targetPath + " " + targetProfile.Name);
 		}
 
 		/// <summary>
