@@ -18,7 +18,6 @@ namespace CyreZo
 		private DatabaseHelper dh;
 		private DataView dvResults = null;
 		private DataView dvNode = null;
-		private DataView dvNetworkNode = null;
 
 		private System.Windows.Forms.Label lblDatabase;
 		private System.Windows.Forms.Label lblNetworkType;
@@ -181,7 +180,7 @@ namespace CyreZo
 			{
 				this.Cursor = Cursors.WaitCursor;
 				dvNode = null;
-				dvNetworkNode = null;
+				DataView dvNetworkNode = null;
 				dvResults = dh.GetLocDbSearchResult(selectedValue(this.flexComboBoxDatabase),
 					selectedValue(this.flexComboBoxNetworkType), selectedValue(this.flexComboBoxCountry),
 					selectedValue(this.flexComboBoxState), selectedValue(this.flexComboBoxCity),

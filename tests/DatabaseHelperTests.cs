@@ -26,11 +26,6 @@ namespace LocationDB.Tests
 			return table.Rows.Cast<DataRow>().Select(row => row[column].ToString()).ToArray();
 		}
 
-		private static string[] Sorted(DataView view, string column)
-		{
-			return Column(view.ToTable(), column).OrderBy(value => value).ToArray();
-		}
-
 		[Fact]
 		public void ListsComeFromTheChosenDatabase()
 		{
@@ -58,7 +53,7 @@ namespace LocationDB.Tests
 		public void PopupSearchFindsThePlaceAndTheAllCitiesNumbersOfItsCountry()
 		{
 			DataView found = dh.GetLocDbSearchResult(db, " ( 0 ) ", "1", "1", "1");
-			Assert.Equal(new[] { "NYC Dial", "US Tollfree" }, Sorted(found, "strLocationName"));
+			Assert.Equal(new[] { "NYC Dial", "US Tollfree" }, TestDatabase.Names(found));
 			Assert.Equal("New York City", found[0]["strCityName"]);
 			Assert.Equal("EFG", found[0]["SDR"]);
 		}
@@ -67,10 +62,10 @@ namespace LocationDB.Tests
 		public void WizardSearchJoinsFreeTextWordsWithAndOrOrAndKeepsTheFirstRows()
 		{
 			DataView both = dh.GetLocDbSearchResult(db, "(0,1,2)", "", "", "", "Berlin Hotel", " AND ", 20);
-			Assert.Equal(new[] { "Berlin Broadband Hotel" }, Sorted(both, "strLocationName"));
+			Assert.Equal(new[] { "Berlin Broadband Hotel" }, TestDatabase.Names(both));
 
 			DataView either = dh.GetLocDbSearchResult(db, "(0,1,2)", "", "", "", "Berlin Hotel", "or", 20);
-			Assert.Equal(new[] { "Berlin Broadband Hotel", "Berlin Dial", "Hilton Midtown" }, Sorted(either, "strLocationName"));
+			Assert.Equal(new[] { "Berlin Broadband Hotel", "Berlin Dial", "Hilton Midtown" }, TestDatabase.Names(either));
 
 			DataView first = dh.GetLocDbSearchResult(db, "(0,1,2)", "", "", "", "Berlin Hotel", "or", 2);
 			Assert.Equal(new[] { "Hilton Midtown", "Berlin Dial" }, Column(first.Table, "strLocationName"));
@@ -81,7 +76,7 @@ namespace LocationDB.Tests
 		{
 			DataView dvNode = null, dvNetworkNode = null;
 			DataView hotel = dh.GetLocDbSearchResult(db, "1", "1", "", "", "Hilton", "1", "", ref dvNode, ref dvNetworkNode, "AND");
-			Assert.Equal(new[] { "Hilton Midtown" }, Sorted(hotel, "strLocationName"));
+			Assert.Equal(new[] { "Hilton Midtown" }, TestDatabase.Names(hotel));
 
 			DataView found = dh.GetLocDbSearchResult(db, "", "1", "", "", "", "", "", ref dvNode, ref dvNetworkNode, "AND");
 			Assert.Equal(4, found.Count);
@@ -89,7 +84,7 @@ namespace LocationDB.Tests
 			Assert.Equal(new[] { "0:2", "1:2" }, dvNetworkNode.Table.Rows.Cast<DataRow>().Select(r => r["intNetworktype"] + ":" + r["totNetworktype"]).OrderBy(v => v).ToArray());
 
 			DataView airNet = dh.GetLocDbSearchResult(found, new TreeNode("AirNet (2)"));
-			Assert.Equal(new[] { "Hilton Midtown", "LAX Airport" }, Sorted(airNet, "strLocationName"));
+			Assert.Equal(new[] { "Hilton Midtown", "LAX Airport" }, TestDatabase.Names(airNet));
 
 			DataView v2 = dh.GetLocDbSearchResultV2(db, "(0,1)", "1", "", "", "", "", "", ref dvNode, ref dvNetworkNode, "AND");
 			Assert.Equal(4, v2.Count);

@@ -37,7 +37,7 @@ namespace LocationDB.Tests
 				WDBHelper.WDBFileName = "Latest.wdb";
 				WDBHelper.Instance.getWiFiValues();
 				DataView germany = WDBHelper.Instance.GetLocDbSearchResult("Latest.wdb", "", "Germany", "", "", "", "");
-				Assert.Equal(new[] { "Airport Lounge", "Cafe Einstein" }, germany.Cast<DataRowView>().Select(r => r["strLocationName"].ToString()).OrderBy(n => n));
+				Assert.Equal(new[] { "Airport Lounge", "Cafe Einstein" }, TestDatabase.Names(germany));
 			}
 			finally
 			{

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Mono.Data.Sqlite;
 
@@ -57,6 +58,14 @@ INSERT INTO TAPI_State VALUES ('US','212','9,EFG');";
 				using (SqliteCommand command = new SqliteCommand(sql, connection))
 					command.ExecuteNonQuery();
 			}
+		}
+
+		/// <summary>
+		/// The location names of the view's rows, sorted.
+		/// </summary>
+		public static string[] Names(DataView view)
+		{
+			return view.Cast<DataRowView>().Select(row => row["strLocationName"].ToString()).OrderBy(name => name).ToArray();
 		}
 
 		public static DataTable Query(string path, string sql)

@@ -48,11 +48,6 @@ namespace LocationDB.Tests
 			Assert.Throws<ApplicationException>(() => LocDbBinaryDataTable.Load(Path.Combine(TestDatabase.Folder, "missing.wdb"), true));
 		}
 
-		private static string[] Names(DataView view)
-		{
-			return view.Cast<DataRowView>().Select(r => r["strLocationName"].ToString()).OrderBy(n => n).ToArray();
-		}
-
 		[Fact]
 		public void ListedFileLoadsItsUniqueValuesAndFilters()
 		{
@@ -76,13 +71,13 @@ namespace LocationDB.Tests
 			Assert.Equal(new[] { "Airport-Airport", "Cafe-Cafe", "Hotel-Hotel" }, values.LocationTypes.Keys.Cast<string>().OrderBy(k => k));
 
 			WDBHelper wdb = WDBHelper.Instance;
-			Assert.Equal(new[] { "Cafe 50% [off]*" }, Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "1", "Germany", "", "Berlin", "", "")));
-			Assert.Equal(new[] { "Hilton Midtown" }, Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "", "", "NY", "", "", "Hotel")));
-			Assert.Equal(new[] { "Hilton Midtown" }, Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "", "", "", "", "Sixth", "")));
-			Assert.Equal(new[] { "O'Hare Lounge" }, Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "1", "United States", "", "", "O'Hare", "Airport")));
-			Assert.Equal(new[] { "Cafe 50% [off]*" }, Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "", "", "", "", "%", "")));
-			Assert.Equal(new[] { "Cafe 50% [off]*" }, Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "", "", "", "", "[off]*", "")));
-			Assert.Empty(Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "0", "United States", "", "", "", "")));
+			Assert.Equal(new[] { "Cafe 50% [off]*" }, TestDatabase.Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "1", "Germany", "", "Berlin", "", "")));
+			Assert.Equal(new[] { "Hilton Midtown" }, TestDatabase.Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "", "", "NY", "", "", "Hotel")));
+			Assert.Equal(new[] { "Hilton Midtown" }, TestDatabase.Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "", "", "", "", "Sixth", "")));
+			Assert.Equal(new[] { "O'Hare Lounge" }, TestDatabase.Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "1", "United States", "", "", "O'Hare", "Airport")));
+			Assert.Equal(new[] { "Cafe 50% [off]*" }, TestDatabase.Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "", "", "", "", "%", "")));
+			Assert.Equal(new[] { "Cafe 50% [off]*" }, TestDatabase.Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "", "", "", "", "[off]*", "")));
+			Assert.Empty(TestDatabase.Names(wdb.GetLocDbSearchResult("Hotspots.wdb", "0", "United States", "", "", "", "")));
 		}
 
 		[Fact]
