@@ -2382,6 +2382,12 @@ namespace CyreZo
 					}
 
 				}
+				else if( m_netType == NetworkType.LAN && tvResults.SelectedNode != null && tvResults.SelectedNode.Tag is DataRow )
+				{
+					// The location chosen on panel 2 is handed on as the one search result.
+					m_locaterNetwork = new Network[1];
+					m_locaterNetwork[0] = fetchRow( (DataRow)tvResults.SelectedNode.Tag );
+				}
 			}
 			catch ( Exception Ex )
 			{

@@ -119,7 +119,7 @@ namespace LocationDB.Tests
 		}
 
 		[Fact]
-		public void LanWizardListsTheBroadbandLocationsOfThePlaceOrText()
+		public void LanWizardListsTheBroadbandLocationsOfThePlaceAndReturnsTheChosenOne()
 		{
 			object[] result = Drive(() => Act("OPENLANWIZARD"),
 				form => Find<Panel>(form, "pnlSearch").Enabled && !Find<ImgButton>(form, "imgButtonMove").Enabled,
@@ -142,9 +142,19 @@ namespace LocationDB.Tests
 				Press("imgButtonMove"),
 				form => Find<Panel>(form, "pnl1").Visible && Find<ImgButton>(form, "imgButtonMove").Enabled,
 				Press("imgButtonMove"),
-				form => Find<Panel>(form, "pnl2").Visible,
+				form =>
+				{
+					TreeView results = Find<TreeView>(form, "tvResults");
+					if (!Find<Panel>(form, "pnl2").Visible || results.Nodes.Count != 1)
+						return false;
+					results.SelectedNode = results.Nodes[0];
+					return true;
+				},
 				Press("imgButtonFinish"));
-			Assert.Null(result);
+			Network hotel = (Network)Assert.Single(result);
+			Assert.Equal(NetworkType.LAN, hotel.TypeOfNetwork);
+			Assert.Equal("Berlin Broadband Hotel", ((NetworkExtension1)hotel.Extension).Parm1);
+			Assert.Equal("NetBerlin", ((NetworkExtension1)hotel.Extension).ServiceProvider);
 		}
 	}
 }
