@@ -109,7 +109,7 @@ namespace Example
 					Network network = item as Network;
 					DataSet data = item as DataSet;
 					if (network != null && network.Extension is NetworkExtension1)
-						Write("  " + ((NetworkExtension1)network.Extension).NetworkName + " | " + network.TypeOfNetwork + " | " + ((NetworkExtension1)network.Extension).ServiceProvider);
+						Write("  " + ((NetworkExtension1)network.Extension).Parm1 + " | " + ((NetworkExtension1)network.Extension).NetworkName + " | " + network.TypeOfNetwork + " | " + ((NetworkExtension1)network.Extension).ServiceProvider);
 					else if (data != null)
 						foreach (DataRow row in data.Tables[0].Rows)
 							Write("  " + string.Join(" | ", Array.ConvertAll(row.ItemArray, Convert.ToString)));
