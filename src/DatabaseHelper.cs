@@ -437,7 +437,7 @@ namespace CyreZo
 					if(query != "")
 						query=query + "  and ( strLocationName like ? or strAddress  like ?) ";
 					else
-						query="  strLocationName like ? or strAddress  like ? ";
+						query="  ( strLocationName like ? or strAddress  like ?) ";
 					AddSearchParameters(parameters,strHotelChain,2);
 				}
 				if(strLocationType != "")	
@@ -452,10 +452,10 @@ namespace CyreZo
 					string searchDats="";
 					string strsplit=" ,  ";
 					char[] chrarr1={' ',','};
-					// Consecutive separators produce empty terms. For example, "a, b" splits into
-					// "a", "", "b". The empty term becomes "%%" and matches every row, which
-					// matters when terms are joined with AND or OR.
-					string[] strCommonLocations =strFullTextSearch.Split(chrarr1);					
+					// Consecutive separators produce no empty terms. For example, "a, b" splits into
+					// "a", "b". After other criteria the terms are bracketed as one group, so an OR
+					// between terms does not widen those criteria.
+					string[] strCommonLocations =strFullTextSearch.Split(chrarr1,StringSplitOptions.RemoveEmptyEntries);					
 					for(int i=0;i<strCommonLocations.Length;i++)
 					{
 						if(searchDats!="")
@@ -465,7 +465,7 @@ namespace CyreZo
 						}
 						else if(query!="")
 						{
-							searchDats=" And (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
+							searchDats=" And ((strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
 						}
 						else
 						{
@@ -476,7 +476,7 @@ namespace CyreZo
 						AddSearchParameters(parameters,strCommonLocations[i],7);
 					}
 					if(query!="")
-						query+=searchDats;
+						query+=searchDats+")";
 					else
 						query=searchDats;
 					
@@ -581,6 +581,7 @@ namespace CyreZo
 				catch(Exception oldbExp)
 				{
 					ActiveBugsHandler.Log(oldbExp,"CyreZo");
+					Close();
 				}
 			}
 			catch(Exception oldbExp)
@@ -638,7 +639,7 @@ namespace CyreZo
 					if(query != "")
 						query=query + "  and ( strLocationName like ? or strAddress  like ?) ";
 					else
-						query="  strLocationName like ? or strAddress  like ? ";
+						query="  ( strLocationName like ? or strAddress  like ?) ";
 					AddSearchParameters(parameters,strHotelChain,2);
 				}
 				if(strLocationType != "")	
@@ -653,7 +654,7 @@ namespace CyreZo
 					string searchDats="";
 					string strsplit=" ,  ";
 					char[] chrarr1={' ',','};
-					string[] strCommonLocations =strFullTextSearch.Split(chrarr1);					
+					string[] strCommonLocations =strFullTextSearch.Split(chrarr1,StringSplitOptions.RemoveEmptyEntries);					
 					for(int i=0;i<strCommonLocations.Length;i++)
 					{
 						if(searchDats!="")
@@ -663,7 +664,7 @@ namespace CyreZo
 						}
 						else if(query!="")
 						{
-							searchDats=" And (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
+							searchDats=" And ((strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
 						}
 						else
 						{
@@ -672,7 +673,7 @@ namespace CyreZo
 						AddSearchParameters(parameters,strCommonLocations[i],7);
 					}
 					if(query!="")
-						query+=searchDats;
+						query+=searchDats+")";
 					else
 						query=searchDats;
 					
@@ -766,6 +767,7 @@ namespace CyreZo
 				catch(Exception oldbExp)
 				{
 					ActiveBugsHandler.Log(oldbExp,"CyreZo");
+					Close();
 				}
 			}
 			catch(Exception oldbExp)
@@ -874,6 +876,7 @@ namespace CyreZo
 						catch(Exception oldbExp)
 						{
 							ActiveBugsHandler.Log(oldbExp,"CyreZo");
+							Close();
 						}
 			}
 			catch(Exception oldbExp)
@@ -927,7 +930,7 @@ namespace CyreZo
 					string searchDats="";
 					string strsplit=" ,  ";
 					char[] chrarr1={' ',','};
-					string[] strCommonLocations =strFullTextSearch.Split(chrarr1);					
+					string[] strCommonLocations =strFullTextSearch.Split(chrarr1,StringSplitOptions.RemoveEmptyEntries);					
 					for(int i=0;i<strCommonLocations.Length;i++)
 					{
 						if(searchDats!="")
@@ -937,7 +940,7 @@ namespace CyreZo
 						}
 						else if(querycriteria!="")
 						{
-							searchDats=" And (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
+							searchDats=" And ((strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
 						}
 						else
 						{
@@ -946,7 +949,7 @@ namespace CyreZo
 						AddSearchParameters(parameters,strCommonLocations[i],7);
 					}
 					if(querycriteria!="")
-						querycriteria+=searchDats;
+						querycriteria+=searchDats+")";
 					else
 						querycriteria=searchDats;
 					
@@ -1004,6 +1007,7 @@ namespace CyreZo
 					catch(Exception oldbExp)
 					{
 						ActiveBugsHandler.Log(oldbExp,"CyreZo");
+						Close();
 					}
 			}
 			catch(Exception oldbExp)
@@ -1124,6 +1128,7 @@ namespace CyreZo
 		public void SaveDataTable(DataTable dt)
 		{
 			string strQuery,strSQL;
+			error=null;
 			try
 			{
 				DataTable dtNewData = new DataTable ("mytab");
@@ -1208,11 +1213,13 @@ namespace CyreZo
 			}
 			catch(OleDbException oleExp)
 			{
-			oleExp.ToString();
+			error=oleExp.Message;
+			ActiveBugsHandler.Log(oleExp,"CyreZo");
 			}
 			catch(Exception exp)
 			{
-			exp.ToString();
+			error=exp.Message;
+			ActiveBugsHandler.Log(exp,"CyreZo");
 			}
 			finally
 			{
@@ -1622,6 +1629,7 @@ namespace CyreZo
 				{
 					try
 					{
+						transaction=null;
 						DialupProfile dp = (DialupProfile) list[i];
 						//Get the id for the location name
 						int id = GetID("select pop from z_location order by pop desc");
@@ -1697,7 +1705,8 @@ namespace CyreZo
 					}
 					catch(Exception exp)
 					{
-						transaction.Rollback();
+						if(transaction!=null)
+							transaction.Rollback();
 						ActiveBugsHandler.Log(exp,"CyreZo");
 					}
 				}
@@ -1966,7 +1975,7 @@ namespace CyreZo
 					{
 						// Without states, city data is detected from the distinct city names in
 						// tblStandard.
-						cmd = new OleDbCommand("select count(*)  from (select   distinct strCity from tblStandard where strCity<>\"\"  ", m_oleDbConnection);
+						cmd = new OleDbCommand("select count(*)  from (select   distinct strCity from tblStandard where strCity<>\"\")  ", m_oleDbConnection);
 						cmd.CommandType=CommandType.Text;
 						val = cmd.ExecuteScalar();
 						if((int)val > 0)

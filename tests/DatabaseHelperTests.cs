@@ -44,6 +44,10 @@ namespace LocationDB.Tests
 			dh.GetUniqueCountries(countryOnly, "");
 			Assert.Equal(TableType.Country, dh.TypeOfTable);
 
+			TestDatabase.Execute(countryOnly, "INSERT INTO tblStandard (strCity) VALUES ('Paris');");
+			dh.GetUniqueCountries(countryOnly, "");
+			Assert.Equal(TableType.CountryCity, dh.TypeOfTable);
+
 			TestDatabase.Execute(countryOnly, "INSERT INTO z_State VALUES (1,'Alsace',1);");
 			dh.GetUniqueCountries(countryOnly, "");
 			Assert.Equal(TableType.CountryState, dh.TypeOfTable);
@@ -77,6 +81,9 @@ namespace LocationDB.Tests
 			DataView dvNode = null, dvNetworkNode = null;
 			DataView hotel = dh.GetLocDbSearchResult(db, "1", "1", "", "", "Hilton", "1", "", ref dvNode, ref dvNetworkNode, "AND");
 			Assert.Equal(new[] { "Hilton Midtown" }, TestDatabase.Names(hotel));
+			Assert.Empty(TestDatabase.Names(dh.GetLocDbSearchResult(db, "", "", "", "", "Hilton", "2", "", ref dvNode, ref dvNetworkNode, "AND")));
+			Assert.Equal(new[] { "Berlin Broadband Hotel", "Berlin Dial", "Hilton Midtown" }, TestDatabase.Names(dh.GetLocDbSearchResult(db, "", "", "", "", "", "", "Berlin, Hotel", ref dvNode, ref dvNetworkNode, "OR")));
+			Assert.Equal(new[] { "Hilton Midtown" }, TestDatabase.Names(dh.GetLocDbSearchResult(db, "", "1", "", "", "", "", "Berlin Hotel", ref dvNode, ref dvNetworkNode, "OR")));
 
 			DataView found = dh.GetLocDbSearchResult(db, "", "1", "", "", "", "", "", ref dvNode, ref dvNetworkNode, "AND");
 			Assert.Equal(4, found.Count);
@@ -197,6 +204,13 @@ namespace LocationDB.Tests
 			Assert.Equal("strCity-value", saved.Rows[0]["strCity"]);
 			Assert.Equal("strCountryName-value", saved.Rows[0]["strCountryName"]);
 			Assert.False(DatabaseHelper.IsOpen);
+			Assert.Null(dh.ErrorMessage);
+
+			rows.Columns.Remove("strCountryName");
+			dh.GetLocDbUniqueValues("CTW Test DB.mdb");
+			dh.SaveDataTable(rows);
+			Assert.Contains("strCountryName", dh.ErrorMessage);
+			Assert.Single(TestDatabase.Query(db, "select * from tblStandard").Rows.Cast<DataRow>());
 		}
 	}
 }
