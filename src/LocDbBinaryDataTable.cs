@@ -52,9 +52,12 @@ namespace CyreZo
 			{return(m_intMaxCallers);}
 			set
 			{
-				m_intMaxCallers=value;
-				if (m_intMaxCallers==0)
-					m_intCallers=0;
+				lock(m_intCallers.GetType())
+				{
+					m_intMaxCallers=value;
+					if (m_intMaxCallers==0)
+						m_intCallers=0;
+				}
 			}
 		}
 
@@ -249,8 +252,15 @@ namespace CyreZo
 				
 				sw=new StreamWriter(strPath);
 				
-				// Serialize the datatable to the file.
-				bf.Serialize(sw.BaseStream,objBDT); 
+				// Serialize the datatable to the file, encrypted when asked and the keys are initialized.
+				if (blnEncrypt && m_bytarrKey!=null)
+				{
+					CryptoStream cs=new CryptoStream(sw.BaseStream,Rijndael.Create().CreateEncryptor(m_bytarrKey,m_bytarrIV),CryptoStreamMode.Write);
+					bf.Serialize(cs,objBDT);
+					cs.FlushFinalBlock();
+				}
+				else
+					bf.Serialize(sw.BaseStream,objBDT); 
 			}
 			catch(Exception objEx)
 			{
@@ -277,11 +287,15 @@ namespace CyreZo
 			{
 				// Open the file containing the data that you want to deserialize.
 				BinaryFormatter bf = new BinaryFormatter();
+				bf.Binder=new LocDbBinder();
 				sr=new StreamReader(strPath);
+				Stream objStream=sr.BaseStream;
+				if (blnDecrypt && m_bytarrKey!=null)
+					objStream=new CryptoStream(sr.BaseStream,Rijndael.Create().CreateDecryptor(m_bytarrKey,m_bytarrIV),CryptoStreamMode.Read);
 
 				// Deserialize the datatable from the file and 
 				// assign the reference to the local variable.
-				objBDT = (BinaryDataTable) bf.Deserialize(sr.BaseStream);
+				objBDT = (BinaryDataTable) bf.Deserialize(objStream);
 			}
 			catch(Exception objEx)
 			{
@@ -404,8 +418,9 @@ namespace CyreZo
 			}
 			catch(Exception objEx)
 			{
+				ApplicationException objAppEx=new ApplicationException("Unable to retrieve distinct values. "+strKeyCol,objEx);
 				strKeyCol=strValCol1=strValCol2=strValColName1=strValColName2=strKeyColName="";        
-				throw(new ApplicationException("Unable to retrieve distinct values. "+strKeyCol,objEx));
+				throw(objAppEx);
 			}
 			finally
 			{
@@ -417,5 +432,21 @@ namespace CyreZo
 			return(objHT);
 		}
 		#endregion		
+
+		/// <summary>
+		/// lets only the types that a saved datatable holds be read from a file
+		/// </summary>
+		private sealed class LocDbBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName,string typeName)
+			{
+				if (typeName==typeof(LocDbBinaryDataTable).FullName)
+					return(typeof(LocDbBinaryDataTable));
+				// row lists, DBNull values (held by UnitySerializationHolder) and Guid values
+				if (typeName==typeof(ArrayList).FullName || typeName=="System.UnitySerializationHolder" || typeName==typeof(Guid).FullName)
+					return(typeof(object).Assembly.GetType(typeName));
+				throw(new SerializationException("Type not allowed in a datatable file: "+typeName));
+			}
+		}
 	}
 }

@@ -73,7 +73,7 @@ namespace CyreZo
 		public static BinaryDataTable WiFiDB
 		{
 			get{return(m_objBDT);}
-			set{m_objBDT=null;}
+			set{m_objBDT=value;}
 		}	
 		
 		#endregion

@@ -4,6 +4,8 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using CyreZo;
 using Xunit;
@@ -46,6 +48,12 @@ namespace LocationDB.Tests
 			Assert.Equal(table.Columns.Cast<DataColumn>().Select(c => c.ColumnName + ":" + c.DataType), loaded.Columns.Cast<DataColumn>().Select(c => c.ColumnName + ":" + c.DataType));
 			Assert.Equal(table.Rows.Cast<DataRow>().Select(r => r.ItemArray), loaded.Rows.Cast<DataRow>().Select(r => r.ItemArray));
 			Assert.Throws<ApplicationException>(() => LocDbBinaryDataTable.Load(Path.Combine(TestDatabase.Folder, "missing.wdb"), true));
+
+			string other = Path.Combine(TestDatabase.Folder, "Other.wdb");
+			using (FileStream file = File.Create(other))
+				new BinaryFormatter().Serialize(file, new Hashtable());
+			ApplicationException refused = Assert.Throws<ApplicationException>(() => LocDbBinaryDataTable.Load(other, false));
+			Assert.IsType<SerializationException>(refused.InnerException);
 		}
 
 		[Fact]
@@ -81,9 +89,13 @@ namespace LocationDB.Tests
 		}
 
 		[Fact]
-		public void SecurityKeysNeedALongEnoughVector()
+		public void SecurityKeysNeedALongEnoughVectorAndEncryptWhatIsSaved()
 		{
+			TestDatabase.Reset();
 			LocDbBinaryDataTable.initSecurity("0123456789abcdef", "salt value", "source");
+			string path = WriteWdb("Secret.wdb", Locations());
+			Assert.DoesNotContain("Hilton Midtown", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(path)));
+			Assert.Equal(new[] { "Berlin Dial", "Cafe 50% [off]*", "Hilton Midtown", "O'Hare Lounge" }, TestDatabase.Names(LocDbBinaryDataTable.Load(path, true).DefaultView));
 			ApplicationException tooShort = Assert.Throws<ApplicationException>(() => LocDbBinaryDataTable.initSecurity("0123456789", "salt value", "source"));
 			Assert.Equal("Unable to generate keys.", tooShort.Message);
 		}
