@@ -136,6 +136,9 @@ namespace CyreZo
 					txtFullSearch.Visible = true;
 					lblExample.Visible = true;
 					setBookmrkBroadBandBandTableStyle(); 
+					// The saved LAN bookmarks fill the grid, one row per profile, as the Dialup ones do.
+					foreach( LANProfile lanProfile in getLANBookMarkProfile() )
+						m_dtBindedTable.Rows.Add( new object[] { "" , lanProfile.Name , lanProfile } );
 				}
 				else if( m_netType == NetworkType.Dialup )
 				{
@@ -787,7 +790,10 @@ namespace CyreZo
 				DatabaseHelper.MdbFileName = DatabaseHelper.Instance.GetFirstDatabaseInFolder();
 
 				// The country query runs through delegate BeginInvoke. The delegate object is
-				// passed as the async state so the callback can call EndInvoke on it.
+				// passed as the async state so the callback can call EndInvoke on it. The pool
+				// thread hands the fill to the UI thread, which needs the window handle for that.
+				if( !this.IsHandleCreated )
+					this.CreateHandle();
 				FillWaitAsyncProcDelegate fillWaitAsyncProcDelegate = new FillWaitAsyncProcDelegate( AsyncProcFillComboCountries );
 				fillWaitAsyncProcDelegate.BeginInvoke( new AsyncCallback( this.AsyncCallbackFillComboCountries ), fillWaitAsyncProcDelegate );
 			}
@@ -802,6 +808,12 @@ namespace CyreZo
 		{
 			try
 			{
+				// The combos belong to the UI thread, so a pool thread hands the fill to it.
+				if( this.InvokeRequired )
+				{
+					this.Invoke( new FillWaitAsyncProcDelegate( AsyncProcFillComboCountries ) );
+					return;
+				}
 				clearCombos();
 				this.Cursor = Cursors.WaitCursor;
 				Application.DoEvents();
@@ -815,6 +827,19 @@ namespace CyreZo
 
 		private void AsyncCallbackFillComboCountries( IAsyncResult objResult )
 		{
+			// Handed to the UI thread before the try, so that its finally runs there too.
+			if( this.InvokeRequired )
+			{
+				try
+				{
+					this.Invoke( new AsyncCallback( AsyncCallbackFillComboCountries ), new object[] { objResult } );
+				}
+				catch ( Exception Ex )
+				{
+					GUIFuncLib.ActiveBugsHandler.Log( Ex , "CyreZo" );
+				}
+				return;
+			}
 			try
 			{
 				((FillWaitAsyncProcDelegate)objResult.AsyncState).EndInvoke( objResult );
@@ -841,6 +866,12 @@ namespace CyreZo
 		{
 			try
 			{
+				// The combos belong to the UI thread, so a pool thread hands the fill to it.
+				if( this.InvokeRequired )
+				{
+					this.Invoke( new FillWaitAsyncProcDelegate( AsyncProcFillComboState ) );
+					return;
+				}
 				flexComboBoxState.Enabled = false;
 				flexComboBoxState.Items.Clear();
 				flexComboBoxCity.Enabled = false;
@@ -866,6 +897,11 @@ namespace CyreZo
 		{
 			try
 			{
+				if( this.InvokeRequired )
+				{
+					this.Invoke( new AsyncCallback( AsyncCallbackFillComboState ), new object[] { objResult } );
+					return;
+				}
 				((FillWaitAsyncProcDelegate)objResult.AsyncState).EndInvoke( objResult );
 
 				if ( flexComboBoxState.Items.Count > 0 )
@@ -892,6 +928,12 @@ namespace CyreZo
 		{
 			try
 			{
+				// The combos belong to the UI thread, so a pool thread hands the fill to it.
+				if( this.InvokeRequired )
+				{
+					this.Invoke( new FillWaitAsyncProcDelegate( AsyncProcFillComboCity ) );
+					return;
+				}
 				flexComboBoxCity.Enabled = false;
 				flexComboBoxCity.Items.Clear();
 				this.Cursor = Cursors.WaitCursor;
@@ -933,6 +975,11 @@ namespace CyreZo
 		{
 			try
 			{
+				if( this.InvokeRequired )
+				{
+					this.Invoke( new AsyncCallback( AsyncCallbackFillComboCity ), new object[] { objResult } );
+					return;
+				}
 				((FillWaitAsyncProcDelegate)objResult.AsyncState).EndInvoke( objResult );
 				
 				if( flexComboBoxCity.Items.Count > 0 )
@@ -1393,7 +1440,7 @@ namespace CyreZo
 					strLocName = "CTW Test DB";
 
 					strNetworkName = "";
-					if( drDetails["intNetworktype"].ToString() != ((int)NetworkType.WirelessLAN).ToString() ||
+					if( drDetails["intNetworktype"].ToString() != ((int)NetworkType.WirelessLAN).ToString() &&
 						drDetails["intNetworktype"].ToString() != ((int)NetworkType.LAN).ToString() )
 					{
 						strCountry = drDetails["strCountry"].ToString();
@@ -1696,6 +1743,7 @@ namespace CyreZo
 						GUIFuncLib.ActiveBugsHandler.Log( Ex , false );
 					}
 				}//eof for
+				m_locaterNetwork = arrNetworks;
 			}
 			catch ( Exception Ex )
 			{
@@ -2076,6 +2124,8 @@ namespace CyreZo
 					
 					if( dvResults.Table.Rows.Count > 0 )
 						lblSearchResult.Text = dvResults.Table.Rows.Count + " Location(s) Found.";
+					else
+						lblSearchResult.Text = GUIFuncLib.ActiveLang.getString( Common.SearchResults );
 					
 					for ( int intCount = 0 ; intCount < dvResults.Table.Rows.Count ; intCount++ )
 					{
@@ -2387,6 +2437,11 @@ namespace CyreZo
 					// The location chosen on panel 2 is handed on as the one search result.
 					m_locaterNetwork = new Network[1];
 					m_locaterNetwork[0] = fetchRow( (DataRow)tvResults.SelectedNode.Tag );
+				}
+				else if( m_netType == NetworkType.LAN && m_intNetRowIndex > -1 )
+				{
+					// Otherwise a chosen LAN bookmark is handed on as its network.
+					parseProfileInLANNetwork( new ArrayList( new object[] { m_dtBindedTable.Rows[m_intNetRowIndex]["ObjProfile"] } ) );
 				}
 			}
 			catch ( Exception Ex )

@@ -74,7 +74,10 @@ namespace CyreZo
             try
             {
                 DatabaseHelper.MdbFileName = DatabaseHelper.Instance.GetFirstDatabaseInFolder();
-                //Multihreading to fill the combo
+                //Multihreading to fill the combo; the pool thread hands the fill to the UI thread,
+                //which needs the window handle for that.
+                if (!this.IsHandleCreated)
+                    this.CreateHandle();
                 FillWaitAsyncProcDelegate asynDelegate = new FillWaitAsyncProcDelegate(AsyncProcFillComboCountries);
                 // The delegate itself is passed as the async state so the callback can call
                 // EndInvoke on it.
@@ -90,6 +93,12 @@ namespace CyreZo
         {
             try
             {
+                // The combos belong to the UI thread, so a pool thread hands the fill to it.
+                if (this.InvokeRequired)
+                {
+                    this.Invoke(new FillWaitAsyncProcDelegate(AsyncProcFillComboCountries));
+                    return;
+                }
                 clearCombos();
                 this.Cursor = Cursors.WaitCursor;
                 System.Windows.Forms.Application.DoEvents();
@@ -102,6 +111,19 @@ namespace CyreZo
         }
         private void AsyncCallbackFillComboCountries(IAsyncResult objResult)
         {
+            // Handed to the UI thread before the try, so that its finally runs there too.
+            if (this.InvokeRequired)
+            {
+                try
+                {
+                    this.Invoke(new AsyncCallback(AsyncCallbackFillComboCountries), new object[] { objResult });
+                }
+                catch (System.Exception ex)
+                {
+                    GUIFuncLib.ActiveBugsHandler.Log(ex, "CyreZo");
+                }
+                return;
+            }
             try
             {
                 ((FillWaitAsyncProcDelegate)objResult.AsyncState).EndInvoke(objResult);
@@ -132,6 +154,11 @@ namespace CyreZo
         {
             try
             {
+                if (this.InvokeRequired)
+                {
+                    this.Invoke(new FillWaitAsyncProcDelegate(AsyncProcFillComboState));
+                    return;
+                }
                 this.flexComboBoxState.Enabled = false;
                 this.flexComboBoxState.Items.Clear();
                 this.flexComboBoxCity.Enabled = false;
@@ -156,6 +183,11 @@ namespace CyreZo
         {
             try
             {
+                if (this.InvokeRequired)
+                {
+                    this.Invoke(new AsyncCallback(AsyncCallbackFillComboState), new object[] { objResult });
+                    return;
+                }
                 ((FillWaitAsyncProcDelegate)objResult.AsyncState).EndInvoke(objResult);
                 if (this.flexComboBoxState.Items.Count > 0)
                 {
@@ -183,6 +215,11 @@ namespace CyreZo
             
             try
             {
+                if (this.InvokeRequired)
+                {
+                    this.Invoke(new FillWaitAsyncProcDelegate(AsyncProcFillComboCity));
+                    return;
+                }
                 this.flexComboBoxCity.Enabled = false;
                 this.flexComboBoxCity.Items.Clear();
                 this.Cursor = Cursors.WaitCursor;
@@ -227,6 +264,11 @@ namespace CyreZo
         {
             try
             {
+                if (this.InvokeRequired)
+                {
+                    this.Invoke(new AsyncCallback(AsyncCallbackFillComboCity), new object[] { objResult });
+                    return;
+                }
                 ((FillWaitAsyncProcDelegate)objResult.AsyncState).EndInvoke(objResult);
                 if (this.flexComboBoxCity.Items.Count > 0)
                 {
@@ -863,7 +905,7 @@ namespace CyreZo
 
                     if (strProvName.Trim().ToUpper() == "CTW TEST DB.MDB")
                     {
-                        if (drDetails["intNetworktype"].ToString() != "2" ||
+                        if (drDetails["intNetworktype"].ToString() != "2" &&
                             drDetails["intNetworktype"].ToString() != "1")
                         {
                             string strCountry = drDetails["strCountry"].ToString();

@@ -18,6 +18,7 @@ namespace LocationDB.Tests
 	{
 		private readonly TestController controller = new TestController();
 		private readonly GUILocationDBPlugin plugin = new GUILocationDBPlugin();
+		private readonly string root = Path.Combine(TestDatabase.Folder, "Profiles");
 
 		public DialogTests()
 		{
@@ -26,10 +27,16 @@ namespace LocationDB.Tests
 			foreach (string cache in new[] { "cacheCountry", "cacheState", "cacheCity" })
 				typeof(GUILocationDBPlugin).GetField(cache, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
 			plugin.SetControllerRef(controller);
+			if (Directory.Exists(root))
+				Directory.Delete(root, true);
+			CyreZo.GUIFuncLib.DataHandler.ProfilesMgr.ProfilesRootPath = root;
+			// The forms must touch their controls from the UI thread only.
+			Control.CheckForIllegalCrossThreadCalls = true;
 		}
 
 		public void Dispose()
 		{
+			Control.CheckForIllegalCrossThreadCalls = false;
 			plugin.UnloadMenus();
 			controller.Dispose();
 		}
@@ -68,30 +75,34 @@ namespace LocationDB.Tests
 			Assert.Equal("Berlin Broadband Hotel", ((NetworkExtension1)hotel.Extension).Parm1);
 		}
 
+		/// <summary>
+		/// Writes a dial-up profile, or a LAN profile where no phone is given.
+		/// </summary>
 		private static void WriteProfile(string folder, string name, string phone, bool bookmarked)
 		{
-			DialupProfile profile = new DialupProfile();
+			Profile profile = new LANProfile();
+			if (phone != null)
+			{
+				DialupProfile dialup = new DialupProfile();
+				dialup.DialupInformation.Phone = phone;
+				profile = dialup;
+			}
 			profile.Name = name;
-			profile.DialupInformation.Phone = phone;
 			profile.Extension.IsBookmarkProfile = bookmarked;
 			profile.UserCredentials.UserName = name.ToLower();
 			profile.UserCredentials.Password = "pw-" + name;
 			profile.UserCredentials.Domain = "D";
 			Directory.CreateDirectory(folder);
 			using (StreamWriter writer = new StreamWriter(Path.Combine(folder, name + ".xml")))
-				new XmlSerializer(typeof(DialupProfile)).Serialize(writer, profile);
+				new XmlSerializer(profile.GetType()).Serialize(writer, profile);
 		}
 
 		[Fact]
 		public void DialupWizardReturnsTheChosenBookmarkOrTheNetworksOfThePlace()
 		{
-			string root = Path.Combine(TestDatabase.Folder, "Profiles");
-			if (Directory.Exists(root))
-				Directory.Delete(root, true);
 			WriteProfile(Path.Combine(root, "PreDefined", "DIALUP"), "Provider", "5552222", true);
 			WriteProfile(Path.Combine(root, "UserDefined", "DIALUP"), "Home", "5551111", true);
 			WriteProfile(Path.Combine(root, "UserDefined", "DIALUP"), "Office", "5553333", false);
-			CyreZo.GUIFuncLib.DataHandler.ProfilesMgr.ProfilesRootPath = root;
 
 			string flag = null;
 			object[] bookmark = Drive(() => plugin.PerformAct(100, new object[] { "OPENDIALWIZARD" }, out flag),
@@ -119,8 +130,27 @@ namespace LocationDB.Tests
 		}
 
 		[Fact]
-		public void LanWizardListsTheBroadbandLocationsOfThePlaceAndReturnsTheChosenOne()
+		public void LanWizardReturnsTheChosenBookmarkOrTheChosenBroadbandLocationOfThePlace()
 		{
+			WriteProfile(Path.Combine(root, "PreDefined", "LAN"), "Airport Lounge", null, true);
+			WriteProfile(Path.Combine(root, "UserDefined", "LAN"), "Hotel LAN", null, true);
+			WriteProfile(Path.Combine(root, "UserDefined", "LAN"), "Office LAN", null, false);
+			object[] bookmark = Drive(() => Act("OPENLANWIZARD"),
+				form => Find<Panel>(form, "pnlSearch").Enabled,
+				form =>
+				{
+					DataGrid grid = Find<DataGrid>(form, "dgDetails");
+					Assert.Equal(new[] { "Airport Lounge", "Hotel LAN" }, ((DataTable)grid.DataSource).Rows.Cast<DataRow>().Select(r => r["Establishment"]));
+					grid.CurrentCell = new DataGridCell(1, 0);
+					Click(grid);
+					return true;
+				},
+				Press("imgButtonFinish"));
+			Network lan = (Network)Assert.Single(bookmark);
+			Assert.Equal(NetworkType.LAN, lan.TypeOfNetwork);
+			NetworkExtension1 chosen = (NetworkExtension1)lan.Extension;
+			Assert.Equal(new[] { "Hotel LAN", "hotel lan", "pw-Hotel LAN", "D" }, new[] { chosen.NetworkName, chosen.UserName, chosen.PassWord, chosen.Domain });
+
 			object[] result = Drive(() => Act("OPENLANWIZARD"),
 				form => Find<Panel>(form, "pnlSearch").Enabled && !Find<ImgButton>(form, "imgButtonMove").Enabled,
 				Choose("flexComboBoxCountry", "Germany"),
