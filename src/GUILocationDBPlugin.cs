@@ -188,21 +188,22 @@ namespace CyreZo
             {
                 if (ldbIGUIPluginController != null)
                 {
-                    FrmPopupLocationSearch _FrmPopupLocationSearch = new FrmPopupLocationSearch(NetworkType.Broadband);
-
-                    if (GUIFuncLib.DataHandler.ZMPreferences.MelsatiaPreferences.AlwaysOnTop)
-                        _FrmPopupLocationSearch.TopMost = true;
-                    _FrmPopupLocationSearch.StartPosition = FormStartPosition.CenterScreen;
-
-                    // The controller is cast to Form to act as dialog owner. If it is not a Form,
-                    // the cast throws; the exception is logged and the stale m_locaterNetworks is
-                    // returned.
-                    if (_FrmPopupLocationSearch.ShowDialog((Form)ldbIGUIPluginController) == DialogResult.OK)
-                        m_locaterNetworks = _FrmPopupLocationSearch.SearchResult;
-                    else
+                    using (FrmPopupLocationSearch _FrmPopupLocationSearch = new FrmPopupLocationSearch(NetworkType.Broadband))
                     {
-                        m_locaterNetworks = null;
-                        return new object[] { "DialogResult_Cancel" };
+                        if (GUIFuncLib.DataHandler.ZMPreferences.MelsatiaPreferences.AlwaysOnTop)
+                            _FrmPopupLocationSearch.TopMost = true;
+                        _FrmPopupLocationSearch.StartPosition = FormStartPosition.CenterScreen;
+
+                        // The controller is cast to Form to act as dialog owner. If it is not a Form,
+                        // the cast throws; the exception is logged and the stale m_locaterNetworks is
+                        // returned.
+                        if (_FrmPopupLocationSearch.ShowDialog((Form)ldbIGUIPluginController) == DialogResult.OK)
+                            m_locaterNetworks = _FrmPopupLocationSearch.SearchResult;
+                        else
+                        {
+                            m_locaterNetworks = null;
+                            return new object[] { "DialogResult_Cancel" };
+                        }
                     }
                 }
             }
@@ -220,17 +221,18 @@ namespace CyreZo
             {
                 if (ldbIGUIPluginController != null)
                 {
-                    FrmPopupLocationSearch _FrmPopupLocationSearch = new FrmPopupLocationSearch(NetworkType.Dialup);
-
-                    if (GUIFuncLib.DataHandler.ZMPreferences.MelsatiaPreferences.AlwaysOnTop)
-                        _FrmPopupLocationSearch.TopMost = true;
-                    _FrmPopupLocationSearch.StartPosition = FormStartPosition.CenterScreen;
-                    if (_FrmPopupLocationSearch.ShowDialog((Form)ldbIGUIPluginController) == DialogResult.OK)
-                        m_locaterNetworks = _FrmPopupLocationSearch.SearchResult;
-                    else
+                    using (FrmPopupLocationSearch _FrmPopupLocationSearch = new FrmPopupLocationSearch(NetworkType.Dialup))
                     {
-                        m_locaterNetworks = null;
-                        return new object[]{ "DialogResult_Cancel" };
+                        if (GUIFuncLib.DataHandler.ZMPreferences.MelsatiaPreferences.AlwaysOnTop)
+                            _FrmPopupLocationSearch.TopMost = true;
+                        _FrmPopupLocationSearch.StartPosition = FormStartPosition.CenterScreen;
+                        if (_FrmPopupLocationSearch.ShowDialog((Form)ldbIGUIPluginController) == DialogResult.OK)
+                            m_locaterNetworks = _FrmPopupLocationSearch.SearchResult;
+                        else
+                        {
+                            m_locaterNetworks = null;
+                            return new object[]{ "DialogResult_Cancel" };
+                        }
                     }
                 }
             }
@@ -252,20 +254,21 @@ namespace CyreZo
             {
                 if (ldbIGUIPluginController != null)
                 {
-                    FrmConnectionWizard _FrmConnectionWizard = new FrmConnectionWizard(NetworkType.Broadband);
-
-                    if (GUIFuncLib.DataHandler.ZMPreferences.MelsatiaPreferences.AlwaysOnTop)
-                        _FrmConnectionWizard.TopMost = true;
-                    // Wizards centre on the owner form, while the popup searches centre on the
-                    // screen.
-                    _FrmConnectionWizard.StartPosition = FormStartPosition.CenterParent;
-
-                    if (_FrmConnectionWizard.ShowDialog((Form)ldbIGUIPluginController) == DialogResult.OK)
-                        m_locaterNetworks = _FrmConnectionWizard.SearchResult;
-                    else
+                    using (FrmConnectionWizard _FrmConnectionWizard = new FrmConnectionWizard(NetworkType.Broadband))
                     {
-                        m_locaterNetworks = null;
-                        return new object[] { "DialogResult_Cancel" };
+                        if (GUIFuncLib.DataHandler.ZMPreferences.MelsatiaPreferences.AlwaysOnTop)
+                            _FrmConnectionWizard.TopMost = true;
+                        // Wizards centre on the owner form, while the popup searches centre on the
+                        // screen.
+                        _FrmConnectionWizard.StartPosition = FormStartPosition.CenterParent;
+
+                        if (_FrmConnectionWizard.ShowDialog((Form)ldbIGUIPluginController) == DialogResult.OK)
+                            m_locaterNetworks = _FrmConnectionWizard.SearchResult;
+                        else
+                        {
+                            m_locaterNetworks = null;
+                            return new object[] { "DialogResult_Cancel" };
+                        }
                     }
                 }
             }
@@ -283,23 +286,24 @@ namespace CyreZo
             {
                 if (ldbIGUIPluginController != null)
                 {
-                    FrmConnectionWizard _FrmConnectionWizard = new FrmConnectionWizard(NetworkType.Dialup);
-
-                    if (GUIFuncLib.DataHandler.ZMPreferences.MelsatiaPreferences.AlwaysOnTop)
-                        _FrmConnectionWizard.TopMost = true;
-                    _FrmConnectionWizard.StartPosition = FormStartPosition.CenterParent;
-                    if (_FrmConnectionWizard.ShowDialog((Form)ldbIGUIPluginController) == DialogResult.OK)
+                    using (FrmConnectionWizard _FrmConnectionWizard = new FrmConnectionWizard(NetworkType.Dialup))
                     {
-                        m_locaterNetworks = _FrmConnectionWizard.SearchResult;
-                        // Only the dial-up wizard updates m_SearchOpt. The out-flag overload of
-                        // PerformAct therefore reports the last dial-up wizard's option even for
-                        // other actions.
-                        m_SearchOpt = _FrmConnectionWizard.SearchOpt;
-                    }
-                    else
-                    {
-                        m_locaterNetworks = null;
-                        return new object[] { "DialogResult_Cancel" };
+                        if (GUIFuncLib.DataHandler.ZMPreferences.MelsatiaPreferences.AlwaysOnTop)
+                            _FrmConnectionWizard.TopMost = true;
+                        _FrmConnectionWizard.StartPosition = FormStartPosition.CenterParent;
+                        if (_FrmConnectionWizard.ShowDialog((Form)ldbIGUIPluginController) == DialogResult.OK)
+                        {
+                            m_locaterNetworks = _FrmConnectionWizard.SearchResult;
+                            // Only the dial-up wizard updates m_SearchOpt. The out-flag overload of
+                            // PerformAct therefore reports the last dial-up wizard's option even for
+                            // other actions.
+                            m_SearchOpt = _FrmConnectionWizard.SearchOpt;
+                        }
+                        else
+                        {
+                            m_locaterNetworks = null;
+                            return new object[] { "DialogResult_Cancel" };
+                        }
                     }
                 }
             }

@@ -185,7 +185,7 @@ namespace CyreZo.Locator
                     phone = "";
                     if (strPrefix.Trim().ToUpper() == "IPASS.MDB")
                     {
-                        if ((drDetails["intNetworktype"].ToString() != "2") || (drDetails["intNetworktype"].ToString() != "1")) // Not Wi-fi
+                        if ((drDetails["intNetworktype"].ToString() != "2") && (drDetails["intNetworktype"].ToString() != "1")) // Not Wi-fi
                         {
                             string curCountry = drDetails["strCountry"].ToString();
                             areaCode1 = drDetails["strAreaCode"].ToString();
