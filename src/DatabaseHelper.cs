@@ -91,9 +91,9 @@ namespace CyreZo
 				
 				// Returns the full path of the first .mdb file, or null when the folder or the
 				// files are missing.
-				string[] list_b=Directory.GetFiles(m_rootPath,"*.mdb");
-				if(list_b.Length>0)
-					databasepath=list_b[0].ToString();
+				string[] databaseFiles=Directory.GetFiles(m_rootPath,"*.mdb");
+				if(databaseFiles.Length>0)
+					databasepath=databaseFiles[0];
 			}
 			return databasepath;
 		}
@@ -449,36 +449,35 @@ namespace CyreZo
 				}				
 				if(strFullTextSearch.Trim() != "")
 				{
-					string searchDats="";
-					string strsplit=" ,  ";
-					char[] chrarr1={' ',','};
+					string searchTerms="";
+					char[] separators={' ',','};
 					// Consecutive separators produce no empty terms. For example, "a, b" splits into
 					// "a", "b". After other criteria the terms are bracketed as one group, so an OR
 					// between terms does not widen those criteria.
-					string[] strCommonLocations =strFullTextSearch.Split(chrarr1,StringSplitOptions.RemoveEmptyEntries);					
+					string[] strCommonLocations =strFullTextSearch.Split(separators,StringSplitOptions.RemoveEmptyEntries);					
 					for(int i=0;i<strCommonLocations.Length;i++)
 					{
-						if(searchDats!="")
+						if(searchTerms!="")
 						{
 							
-							searchDats+=LogicalOperator(sqlOperator)+"  (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
+							searchTerms+=LogicalOperator(sqlOperator)+"  (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
 						}
 						else if(query!="")
 						{
-							searchDats=" And ((strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
+							searchTerms=" And ((strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
 						}
 						else
 						{
-							searchDats=" (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? ) ";
+							searchTerms=" (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? ) ";
 						}
 						// Each term adds seven values, one per LIKE in the group above. That count
 						// must change if that column list changes.
 						AddSearchParameters(parameters,strCommonLocations[i],7);
 					}
 					if(query!="")
-						query+=searchDats+")";
+						query+=searchTerms+")";
 					else
-						query=searchDats;
+						query=searchTerms;
 					
 				}
 				try
@@ -651,31 +650,30 @@ namespace CyreZo
 				}				
 				if(strFullTextSearch.Trim() != "")
 				{
-					string searchDats="";
-					string strsplit=" ,  ";
-					char[] chrarr1={' ',','};
-					string[] strCommonLocations =strFullTextSearch.Split(chrarr1,StringSplitOptions.RemoveEmptyEntries);					
+					string searchTerms="";
+					char[] separators={' ',','};
+					string[] strCommonLocations =strFullTextSearch.Split(separators,StringSplitOptions.RemoveEmptyEntries);					
 					for(int i=0;i<strCommonLocations.Length;i++)
 					{
-						if(searchDats!="")
+						if(searchTerms!="")
 						{
 							
-							searchDats+=LogicalOperator(sqlOperator)+"  (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
+							searchTerms+=LogicalOperator(sqlOperator)+"  (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
 						}
 						else if(query!="")
 						{
-							searchDats=" And ((strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
+							searchTerms=" And ((strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
 						}
 						else
 						{
-							searchDats=" (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? ) ";
+							searchTerms=" (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? ) ";
 						}
 						AddSearchParameters(parameters,strCommonLocations[i],7);
 					}
 					if(query!="")
-						query+=searchDats+")";
+						query+=searchTerms+")";
 					else
-						query=searchDats;
+						query=searchTerms;
 					
 				}
 				try
@@ -891,7 +889,7 @@ namespace CyreZo
 		public DataView GetLocDbSearchResult(string strDataBase,string strNetworkType,string strCountry,string strState,string strCity,string strFullTextSearch,string sqlOperator,int toprecords)
 		{
 			DataView dvResults=null;
-			string orderbyquery="",querycriteria="",query="",subquery="";
+			string orderbyquery="",querycriteria="",query="";
 			ArrayList parameters=new ArrayList();
 			try
 			{			
@@ -927,31 +925,30 @@ namespace CyreZo
 		
 				if(strFullTextSearch.Trim() != "")
 				{
-					string searchDats="";
-					string strsplit=" ,  ";
-					char[] chrarr1={' ',','};
-					string[] strCommonLocations =strFullTextSearch.Split(chrarr1,StringSplitOptions.RemoveEmptyEntries);					
+					string searchTerms="";
+					char[] separators={' ',','};
+					string[] strCommonLocations =strFullTextSearch.Split(separators,StringSplitOptions.RemoveEmptyEntries);					
 					for(int i=0;i<strCommonLocations.Length;i++)
 					{
-						if(searchDats!="")
+						if(searchTerms!="")
 						{
 							
-							searchDats+=LogicalOperator(sqlOperator)+"  (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
+							searchTerms+=LogicalOperator(sqlOperator)+"  (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
 						}
 						else if(querycriteria!="")
 						{
-							searchDats=" And ((strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
+							searchTerms=" And ((strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? )";
 						}
 						else
 						{
-							searchDats=" (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? ) ";
+							searchTerms=" (strLocationType like ? OR strLocationName like ? OR strAddress  like  ? OR strCityName like ? OR intLocationStateId like ? OR  strCountryName like ? OR strPhone like ? ) ";
 						}
 						AddSearchParameters(parameters,strCommonLocations[i],7);
 					}
 					if(querycriteria!="")
-						querycriteria+=searchDats+")";
+						querycriteria+=searchTerms+")";
 					else
-						querycriteria=searchDats;
+						querycriteria=searchTerms;
 					
 				}
 					try
@@ -1118,9 +1115,6 @@ namespace CyreZo
 			catch(Exception oldbExp)
 			{
 				ActiveBugsHandler.Log(oldbExp,"CyreZo");
-			}
-			finally{;
-				
 			}
 			return hashResults;
 		}
@@ -1457,7 +1451,6 @@ namespace CyreZo
 		/// </summary>
 		private string GetStringID( string query)
 		{
-			string countryId = "";
 			try
 			{
 				object val = null;
@@ -1560,7 +1553,7 @@ namespace CyreZo
 						for(int j=list.Count-1;j>=0;j--)
 						{							
 							DataRow sRow = ds.Tables[0].Rows[i];
-							if(((Profile)(DialupProfile)list[j]).Name == sRow[0].ToString())
+							if(((DialupProfile)list[j]).Name == sRow[0].ToString())
 							{
 								list.RemoveAt(j);
 								break;
@@ -1670,7 +1663,7 @@ namespace CyreZo
 								// leaves -1.
 								stateId= Convert.ToInt32(dp.AreaCode);
 							}
-							catch(Exception exp)
+							catch(Exception)
 							{}
 						}
 						//Get the id for the city.
@@ -1915,7 +1908,6 @@ namespace CyreZo
 			m_oleDbDataAdapter=new OleDbDataAdapter();
 			oleDbNodeDataAdapter=new OleDbDataAdapter();
 			m_oleDbConnection= new OleDbConnection();
-			command=COMMAND.NONE;
 
 		}
 		#endregion
@@ -1931,9 +1923,6 @@ namespace CyreZo
 		/// Hold connection object.
 		/// </summary>
 		private static OleDbConnection m_oleDbConnection;
-		private OleDbCommand oleDbInsertCommand;
-		private OleDbCommand oleDbSelectCommand;
-		private COMMAND command;
 		private string error;
 		private static bool bOpen;
 		//Private variable for state.
@@ -1990,14 +1979,14 @@ namespace CyreZo
 		}
 		private string getDBname(string dbFullPath)
 		{
-			int dbSeprator=-1;
+			int dbSeparator=-1;
 			string strDBname=string.Empty;
 			try
 			{
 				// Returns the file name after the last directory separator. A path with no
 				// separator returns the whole string.
-				dbSeprator=dbFullPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar.ToString());
-				strDBname=dbFullPath.Substring(dbSeprator+1,dbFullPath.Length-(dbSeprator+1));
+				dbSeparator=dbFullPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar.ToString());
+				strDBname=dbFullPath.Substring(dbSeparator+1,dbFullPath.Length-(dbSeparator+1));
 			}
 			catch{}
 			return strDBname;
@@ -2039,15 +2028,6 @@ namespace CyreZo
                 return bOpen;
             }
         }
-	
-		private enum COMMAND : int 
-		{
-			NONE,
-			INSERT,
-			UPDATE,
-			DELETE,
-			SELECT
-		}
 
 	}
 }
