@@ -58,7 +58,6 @@ namespace CyreZo
 		private DatabaseHelper m_dataHelper = null;
 		private System.Data.DataView m_dvResults = null;
 		private NetworkType m_netType;
-		private System.Threading.Thread thrdSearch;
 
 		private System.Data.DataView dvTNode = null;
 		private System.Data.DataView dvNetworkNode = null;
@@ -135,7 +134,7 @@ namespace CyreZo
 					lblSearch.Visible = true;
 					txtFullSearch.Visible = true;
 					lblExample.Visible = true;
-					setBookmrkBroadBandBandTableStyle(); 
+					setBookmrkBroadBandTableStyle(); 
 					// The saved LAN bookmarks fill the grid, one row per profile, as the Dialup ones do.
 					foreach( LANProfile lanProfile in getLANBookMarkProfile() )
 						m_dtBindedTable.Rows.Add( new object[] { "" , lanProfile.Name , lanProfile } );
@@ -735,7 +734,7 @@ namespace CyreZo
 			}
 		}
 
-		private void setBookmrkBroadBandBandTableStyle()
+		private void setBookmrkBroadBandTableStyle()
 		{
 			try
 			{
@@ -1101,7 +1100,6 @@ namespace CyreZo
 		{
 			try
 			{
-				string strConnectionString = "";
 				try
 				{
 					DataTable dtListCategory;
@@ -1348,7 +1346,7 @@ namespace CyreZo
 		private Network fetchRow( DataRow drDetails )
 		{
 			Network networkRow;
-			string strAddresss = "";
+			string strAddress = "";
 			string strTemp = "";
 			string strLocName = "";
 			string strLocAdd = "";
@@ -1547,8 +1545,8 @@ namespace CyreZo
 				// Parts are joined with single spaces even when empty. The Replace only turns each
 				// pair of spaces into one. Example: "" + " " + "Paris" + " " + "" gives " Paris ",
 				// which is left as it is.
-				strAddresss = strLocAdd + " " + strCity + " " + strAddInfo;
-				strAddresss = strAddresss.Replace( "  " , " " );
+				strAddress = strLocAdd + " " + strCity + " " + strAddInfo;
+				strAddress = strAddress.Replace( "  " , " " );
 	
 				try
 				{
@@ -2120,7 +2118,7 @@ namespace CyreZo
 					
 					System.Windows.Forms.TreeNode node = null;
 					
-					string strLabel = "", strProvider = "";
+					string strProvider = "";
 					
 					if( dvResults.Table.Rows.Count > 0 )
 						lblSearchResult.Text = dvResults.Table.Rows.Count + " Location(s) Found.";
@@ -2542,7 +2540,5 @@ namespace CyreZo
 		{
 			get{ return m_strSearchOpt; }
 		}
-
-		private delegate void NotfiyUIDelegate();
 	}
 }
