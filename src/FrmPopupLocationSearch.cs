@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
-using CyreZo;
 
 namespace CyreZo
 {
@@ -59,7 +58,7 @@ namespace CyreZo
             this.imgButtonOk.Caption = GUIFuncLib.ActiveLang.getString(Common.Ok);
             this.imgButtonCancel.Caption = GUIFuncLib.ActiveLang.getString(Common.Cancel);
 
-            GUIFuncLib.initDialogImages((RoundForm)(this), true, "Select Location",50,this.Height - 65);
+            GUIFuncLib.initDialogImages(this, true, "Select Location",50,this.Height - 65);
 
             this.dvResults = null;
             // This must run before dh is taken, because it sets MdbFileName, which every later
@@ -78,10 +77,10 @@ namespace CyreZo
                 //which needs the window handle for that.
                 if (!this.IsHandleCreated)
                     this.CreateHandle();
-                FillWaitAsyncProcDelegate asynDelegate = new FillWaitAsyncProcDelegate(AsyncProcFillComboCountries);
+                FillWaitAsyncProcDelegate asyncDelegate = new FillWaitAsyncProcDelegate(AsyncProcFillComboCountries);
                 // The delegate itself is passed as the async state so the callback can call
                 // EndInvoke on it.
-                asynDelegate.BeginInvoke(new AsyncCallback(AsyncCallbackFillComboCountries), asynDelegate);
+                asyncDelegate.BeginInvoke(new AsyncCallback(AsyncCallbackFillComboCountries), asyncDelegate);
             }
             catch (System.Exception ex)
             {
@@ -378,7 +377,6 @@ namespace CyreZo
         {
             try
             {
-                string filterExp = "";
                 try
                 {
                     DataSet ds = DatabaseHelper.Instance.GetUniqueStates(DatabaseHelper.MdbFileName, strCountry);
@@ -708,7 +706,6 @@ namespace CyreZo
                 // DoEvents lets pending paint messages run before the search starts.
                 System.Windows.Forms.Application.DoEvents();
                 this.Cursor = Cursors.WaitCursor;
-                this.Cursor = Cursors.WaitCursor;
                 OnSearch();
                 // OK is set after the search returns, even when the search logged an exception.
                 // Callers should check SearchResult for null.
@@ -790,7 +787,7 @@ namespace CyreZo
         private Network[] parseLocaterNetwork(DataView dvData)
         {
             // Stays null when no view was returned, so SearchResult can be null after OK.
-            Network[] locaterNetwork = default(Network[]);
+            Network[] locaterNetwork = null;
             try
             {
                 if (dvData!=null)
@@ -821,7 +818,6 @@ namespace CyreZo
 			Network locaterNetwork = null;
 			string outPhone = "";
             string networkType = "";
-            #region OUTER TRY
             try
 			{
                 // All four toll-free modem variants produce a DialupNetwork. Every other network
@@ -840,7 +836,7 @@ namespace CyreZo
 
                 // Each optional column below is read in its own try block. A missing or bad column
                 // leaves only that field at its default and does not drop the whole row.
-                locaterNetwork.Extension = (NetworkExtension)new NetworkExtension1();
+                locaterNetwork.Extension = new NetworkExtension1();
                 #region LOCATION NAME
                 try
                 {
@@ -1037,8 +1033,6 @@ namespace CyreZo
 				}
 				#endregion
 			}
-			#endregion
-			#region OUTER CATCH
 			catch
 			{	
 				// Any failure not caught by the per-field blocks gives a plain Network typed
@@ -1048,7 +1042,6 @@ namespace CyreZo
 				locaterNetwork.TypeOfNetwork = NetworkType.Invalid;
 			}
 
-			#endregion
 			return locaterNetwork;
 			
 		}
