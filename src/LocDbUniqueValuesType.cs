@@ -21,7 +21,7 @@ namespace CyreZo
 			Cities = new Hashtable();
 			Countries = new Hashtable();
 			Providers = new Hashtable();
-			LocationTypes = new Hashtable();;
+			LocationTypes = new Hashtable();
 		}
 	}
 }

@@ -116,17 +116,17 @@ namespace CyreZo.Locator
         /// its default instead of dropping the row. Only a failure outside those guards yields a
         /// plain Network typed None.
         /// </summary>
-        private Network fetchRow(DataRow drDetails, NetworkType m_netType)
+        private Network fetchRow(DataRow drDetails, NetworkType netType)
         {
             
             Network currNetwork;
-            string areaCode1 = "";
+            string areaCode = "";
             string strPrefix = "";
             string phone = "";
             string NetType = "";
             try
             {
-                switch(m_netType)
+                switch(netType)
                 {
                     case NetworkType.Dialup:
                     case NetworkType.AreaCode:
@@ -188,7 +188,7 @@ namespace CyreZo.Locator
                         if ((drDetails["intNetworktype"].ToString() != "2") && (drDetails["intNetworktype"].ToString() != "1")) // Not Wi-fi
                         {
                             string curCountry = drDetails["strCountry"].ToString();
-                            areaCode1 = drDetails["strAreaCode"].ToString();
+                            areaCode = drDetails["strAreaCode"].ToString();
                             // Toll-free and all-city numbers that have an area code are built from
                             // a dialing pattern. For US rows an override rule from the database
                             // takes precedence; otherwise the row's SDR pattern is used. Without
@@ -199,7 +199,7 @@ namespace CyreZo.Locator
                                 {
                                     string TollFreeCode = "";
                                     if (curCountry == "US")
-                                        TollFreeCode = dh.ConvertOverRideDialingRule(strPrefix, curCountry, areaCode1);
+                                        TollFreeCode = dh.ConvertOverRideDialingRule(strPrefix, curCountry, areaCode);
                     
                                     if (TollFreeCode != "")
                                         phone = ConvertCodeToPhone(TollFreeCode, drDetails["intTapiCode"].ToString(), drDetails["strAreaCode"].ToString(), drDetails["strPhone"].ToString()).Trim();
@@ -215,7 +215,7 @@ namespace CyreZo.Locator
                                 // for the area code.
                                 if (curCountry == "US")
                                 {
-                                    string TollFreeCode = dh.ConvertOverRideDialingRule(strPrefix, curCountry, areaCode1);
+                                    string TollFreeCode = dh.ConvertOverRideDialingRule(strPrefix, curCountry, areaCode);
                                     if (TollFreeCode != "")
                                         phone = ConvertCodeToPhone(TollFreeCode, drDetails["intTapiCode"].ToString(), drDetails["strAreaCode"].ToString(), drDetails["strPhone"].ToString()).Trim();
                                     else
@@ -241,7 +241,7 @@ namespace CyreZo.Locator
                     // network type, or "0" if it cannot be read.
                     try
                     {
-                        switch (m_netType)
+                        switch (netType)
                         {
                             case NetworkType.Dialup:
                             case NetworkType.AreaCode:
@@ -331,14 +331,14 @@ namespace CyreZo.Locator
         {
             // An empty pattern splits between every character and also yields empty strings at the
             // ends; those are skipped below.
-            string[] m_parms = Regex.Split(code, "");
+            string[] parms = Regex.Split(code, "");
             StringBuilder s = new StringBuilder();
 
-            for (int i = 0; i < m_parms.Length; i++)
+            for (int i = 0; i < parms.Length; i++)
             {
-                if (m_parms[i] != "")
+                if (parms[i] != "")
                 {
-                    switch (m_parms[i])
+                    switch (parms[i])
                     {
                         case "E":
                             s.Append(countryCode).Append(" ");
@@ -355,13 +355,13 @@ namespace CyreZo.Locator
                         case "!":
                         case ",":
                         case " ":
-                            s.Append(m_parms[i]);
+                            s.Append(parms[i]);
                             break;
                         default:
                             if (s.ToString().Length == 0)
-                                s.Append(m_parms[i]).Append(" ");
+                                s.Append(parms[i]).Append(" ");
                             else
-                                s.Append(m_parms[i]);
+                                s.Append(parms[i]);
                             break;
                     }
 
