@@ -176,9 +176,9 @@ namespace CyreZo
 		protected LocDbBinaryDataTable(SerializationInfo info,StreamingContext context)
 		{
 			int intLoop1;
-			System.Collections.ArrayList arrlColumns=new ArrayList();
-			System.Collections.ArrayList arrlTypes=new ArrayList();
-			System.Collections.ArrayList arrlRows=new ArrayList();
+			ArrayList arrlColumns;
+			ArrayList arrlTypes;
+			ArrayList arrlRows;
 			
 			arrlColumns=(ArrayList)info.GetValue("BDTCLMN",typeof(ArrayList));
 			arrlTypes=(ArrayList)info.GetValue("BDTCLMT",typeof(ArrayList));
