@@ -66,7 +66,7 @@ namespace LocationDB.Tests
 		/// <summary>
 		/// Clicks a control as a user's click would reach its Click handlers.
 		/// </summary>
-		public static void Click(Control control)
+		public static new void Click(Control control)
 		{
 			typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
 		}
